@@ -1,0 +1,23 @@
+using UnityEngine;
+
+public class SpaceChildren : MonoBehaviour {
+
+    [SerializeField] private float _intervil = 0.5f;
+
+	void Update () 
+	{
+        // One or zero children are skipped, which also avoids dividing by zero below.
+        if (transform.childCount <= 1) { return; }
+        // Four children at 0.5 span -1 to 1, so the actual gap is 0.667, not the interval.
+        float totalDistance = transform.childCount * _intervil;
+        float firstDistance = -(totalDistance/2);
+        float lastDistance = totalDistance / 2;
+
+        for(int i = 0; i < transform.childCount; i++)
+		{
+            float distance = Mathf.Lerp(firstDistance, lastDistance, (float)i / (float)(transform.childCount - 1));
+
+            transform.GetChild(i).transform.localPosition = new Vector3(distance, 0, 0);
+        }
+	}
+}
