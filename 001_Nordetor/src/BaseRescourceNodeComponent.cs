@@ -58,7 +58,7 @@ namespace Nordetor
 
         public bool GetCanActivate(out InteractType interactType)
         {
-            interactType = InteractType.PICKUP;
+            interactType = InteractType.Pickup;
             // Reports false after the first activation so the node is no longer offered for
             // interaction.
             return !isActivated;

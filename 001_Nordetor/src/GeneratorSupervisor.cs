@@ -50,7 +50,7 @@ namespace Nordetor
             {
                 FeulAdded();
             }
-            if (definition.RescourceType == RescourceType.Pylon)
+            if (definition.RescourceType == RescourceType.Construction)
             {
                 PylonAdded();
             }

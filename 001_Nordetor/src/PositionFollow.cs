@@ -18,8 +18,8 @@ namespace Nordetor
         }
 
         /// <summary>
-        /// Only clears the target if it matches, but always moves the object 50 units below its
-        /// parent, so every follower not tracking trans is moved too.
+        /// Only the follower tracking trans clears its target and moves 50 units below its parent;
+        /// every other follower is left alone.
         /// </summary>
         public void StopFollowTransform(Transform trans)
         {
@@ -27,10 +27,10 @@ namespace Nordetor
             if(_transformToFollow == trans) 
             {
                 _transformToFollow = null;
-            }
 
-            // move out of way
-            transform.localPosition = Vector3.zero + -Vector3.up * 50f;
+                // move out of way
+                transform.localPosition = Vector3.zero + -Vector3.up * 50f;
+            }
         }
 
         private void Update()

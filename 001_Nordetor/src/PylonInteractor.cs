@@ -24,7 +24,7 @@ namespace Nordetor
 
         public bool GetCanActivate(out InteractType interactType)
         {
-            interactType = InteractType.POWER;
+            interactType = InteractType.Power;
             return true;
         }
     }

@@ -8,8 +8,8 @@ public class SpaceChildren : MonoBehaviour {
 	{
         // One or zero children are skipped, which also avoids dividing by zero below.
         if (transform.childCount <= 1) { return; }
-        // Four children at 0.5 span -1 to 1, so the actual gap is 0.667, not the interval.
-        float totalDistance = transform.childCount * _intervil;
+        // Four children at 0.5 span -0.75 to 0.75, so neighbours stand one interval apart.
+        float totalDistance = (transform.childCount - 1) * _intervil;
         float firstDistance = -(totalDistance/2);
         float lastDistance = totalDistance / 2;
 

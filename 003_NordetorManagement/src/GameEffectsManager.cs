@@ -53,7 +53,7 @@ namespace Nordetor.Management
         {
             // Spawns into the VFX pool; a null result means the pool is full and had nothing it
             // could take back at this priority.
-            var obj = GenericMonoBehaviourSingleton<GamePoolingManager>.instance.SpawnObject<VFXPooledObject>(_VisualFXObject, visualEffectParams.PoolPriority, pos, rot, 5.0f, PoolTpe.VFX);
+            var obj = GenericMonoBehaviourSingleton<GamePoolingManager>.Instance.SpawnObject<VFXPooledObject>(_VisualFXObject, visualEffectParams.PoolPriority, pos, rot, 5.0f, PoolTpe.VFX);
 
             if (obj != null)
             {
@@ -69,7 +69,7 @@ namespace Nordetor.Management
         /// </summary>
         public void PlayEffectFollow(VFXParams visualEffectParams, Transform follow)
         {
-            var obj = GenericMonoBehaviourSingleton<GamePoolingManager>.instance.SpawnObject<VFXPooledObject>(_VisualFXObject, visualEffectParams.PoolPriority, follow.position, follow.rotation, 5.0f, PoolTpe.VFX);
+            var obj = GenericMonoBehaviourSingleton<GamePoolingManager>.Instance.SpawnObject<VFXPooledObject>(_VisualFXObject, visualEffectParams.PoolPriority, follow.position, follow.rotation, 5.0f, PoolTpe.VFX);
 
             if (obj != null)
             {
@@ -139,7 +139,7 @@ namespace Nordetor.Management
             if (name == "" || !dict[hitReactionType].ContainsKey(name))
                 name = defultDict[hitReactionType];
 
-            GenericMonoBehaviourSingleton<GameAudioManager>.instance.PlaySound(dict[hitReactionType][name].LayerAudio, hit.point); //for Rigidbody Hits
+            GenericMonoBehaviourSingleton<GameAudioManager>.Instance.PlaySound(dict[hitReactionType][name].LayerAudio, hit.point); //for Rigidbody Hits
             // Turns the effect's forward axis onto the surface normal, so the effect faces out of
             // the surface.
             var targetRotation = Quaternion.FromToRotation(Vector3.forward, hit.normal);//spawns Effect in direction of the normal

@@ -10,6 +10,11 @@ namespace Nordetor.Management
         Feul,
         Construction
     }
+    [Serializable]
+    public class RescourceDefinition
+    {
+        public RescourceType RescourceType;
+    }
     public enum HitReactionTypes
     {
         Light,
@@ -32,12 +37,42 @@ namespace Nordetor.Management
         [SerializeField]public int PoolPriority = 4;
     }
 
+    //this class is just used for pooling in SFX
+    [Serializable]
+    public class AudioParams
+    {
+        [Tooltip("Audio Clip")]
+        [SerializeField]public AudioClip AudioClip;
+
+        [Range(0,1)]
+        [SerializeField]public float Volume = 1;
+
+        [SerializeField]public float Pitch = 1;
+
+        /// <summary>
+        /// Used directly as an index into the pool's priority lists, as in VFXParams.
+        /// </summary>
+        [Tooltip("Lower the value, Higher the Priority")]
+        [Range(0,4)]
+        [SerializeField]public int PoolPriority = 4;
+    }
+
     [Serializable]
     public class MaterialHitReaction
     {
         public PhysicsMaterial HitMaterial;
         public AudioParams LayerAudio;
         public VFXParams LayerVFX;
+    }
+
+    /// <summary>
+    /// One hit type's reactions; entry 0 is the fallback for materials with no entry.
+    /// </summary>
+    [Serializable]
+    public class HitReactionBlockDefinition
+    {
+        public HitReactionTypes _HitReactionType;
+        public MaterialHitReaction[] _MaterialHitReactions;
     }
 
 

@@ -1,6 +1,5 @@
 using Nordetor;
 using Nordetor.Management;
-using Nordetor.Utility;
 using UnityEngine;
 
 namespace Nordetor.Management

@@ -101,7 +101,7 @@ namespace Nordetor.Management
         }
 
         //DO NOT MODIFY RETURN DATA USE THIS ONLY AS A SPAWNER
-        public AttachtedComponent SpawnObject<AttachtedComponent>(GameObject obj, int poolPrriority, Vector3 pos, Quaternion rot, float time = 60.0f, PoolTpe type = PoolTpe.Pop_Up) where AttachtedComponent : Component
+        public AttachtedComponent SpawnObject<AttachtedComponent>(GameObject obj, int poolPrriority, Vector3 pos, Quaternion rot, float time = 60.0f, PoolTpe type = PoolTpe.Generic) where AttachtedComponent : Component
         {
             PooledObjectInfo pool = ObjectPools.Find(p => p.PoolType == type);
 

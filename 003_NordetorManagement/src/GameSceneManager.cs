@@ -1,5 +1,4 @@
 using Nordetor;
-using Nordetor.Utility;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.Events;

@@ -3,7 +3,7 @@ using UnityEngine;
 
 namespace Nordetor.Management
 {
-    public class Interfaces
+    namespace Interfaces
     {
         /// <summary>
         /// Contract for objects the player can activate; GetCanActivate also reports the input that
@@ -19,7 +19,10 @@ namespace Nordetor.Management
         public enum InteractType
         {
             E,
-            Space
+            Space,
+            Default,
+            Pickup,
+            Power
         };
     }
 }

@@ -3,11 +3,11 @@ using UnityEngine;
 
 namespace Nordetor
 {
-    public class Interfaces
+    namespace Interfaces
     {
         public enum PoolTpe
         {
-            SFX = 0, VFX = 1, DCL = 2, Generic = 3
+            SFX = 0, VFX = 1, Decal = 2, Generic = 3
         }
         public interface IPoolable
         {
