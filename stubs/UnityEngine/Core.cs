@@ -11,7 +11,6 @@ namespace UnityEngine
     {
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
-        public static float fixedDeltaTime { get; internal set; }
         public static int frameCount { get; internal set; }
     }
 
@@ -189,32 +188,22 @@ namespace UnityEngine.InputSystem
 
     public class InputActionAsset : Object
     {
-        private readonly List<InputAction> actions = new List<InputAction>();
         internal bool enabled;
 
         public void Enable() => enabled = true;
-        public InputAction FindAction(string actionName) => actions.Find(a => a.name == actionName);
-
-        public InputAction AddAction(string actionName)
-        {
-            var action = new InputAction(actionName) { asset = this };
-            actions.Add(action);
-            return action;
-        }
+        public InputAction AddAction(string actionName) => new InputAction(actionName) { asset = this };
     }
 
     /// <summary>Reads the value the host's device set, or the default until enabled.</summary>
     public sealed class InputAction
     {
-        private bool selfEnabled;
         private object value;
         internal InputActionAsset asset;
 
         public InputAction(string name) { this.name = name; }
 
         public string name { get; }
-        public bool enabled => selfEnabled || (asset != null && asset.enabled);
-        public void Enable() => selfEnabled = true;
+        public bool enabled => asset != null && asset.enabled;
         public TValue ReadValue<TValue>() where TValue : struct => enabled && value is TValue v ? v : default;
 
         /// <summary>The host's device: what the control currently reports.</summary>

@@ -73,7 +73,7 @@ namespace UnityEngine
         public static void Step(float deltaTime)
         {
             Time.frameCount++;
-            Time.deltaTime = Time.fixedDeltaTime = deltaTime;
+            Time.deltaTime = deltaTime;
             now += deltaTime;
             Time.time = (float)now;
 
@@ -255,9 +255,9 @@ namespace UnityEngine
                 return;
             }
             var go = obj as GameObject ?? ((Component)obj).gameObject;
-            go.transform.SetParent(null, true);
             go.destroyed = true;
             RefreshActivity(go);
+            go.transform.SetParent(null, true);
             MarkTree(go);
         }
 

@@ -9,9 +9,7 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
-        public int width { get; }
-        public int height { get; }
+        public Texture2D(int width, int height) { }
     }
 
     public sealed class MaterialPropertyBlock
@@ -66,9 +64,8 @@ namespace UnityEngine.VFX
     {
         private Dictionary<string, float> floats = new Dictionary<string, float>();
         public VisualEffectAsset visualEffectAsset { get; set; }
-        /// <summary>Nothing is drawn here: playing only restarts the effect's clock.</summary>
-        public void Play() => startTime = Time.time;
-        public float startTime { get; private set; } = -1f;
+        /// <summary>Nothing is drawn here.</summary>
+        public void Play() { }
         public void SetFloat(string name, float value) => floats[name] = value;
         public float GetFloat(string name) => floats.TryGetValue(name, out var v) ? v : 0f;
     }
