@@ -46,6 +46,12 @@ namespace Nordetor.Tests
             SceneManager.LoadScene("Main");
             Assert.False(a.gameObject.activeSelf || b.gameObject.activeSelf);
             Assert.Same(a, Spawn(0));
+
+            Object.Destroy(b.gameObject);
+            Engine.Step(Frame);
+            var c = Spawn(0);
+            Assert.True(c);
+            Assert.NotSame(b, c);
         }
 
         [Fact]
@@ -123,6 +129,12 @@ namespace Nordetor.Tests
             Assert.True(decal.gameObject.activeSelf);
             Near(new Vector3(3f, 3f, 3f), decal.size);
             Assert.Equal(1f, decal.fadeFactor);
+
+            for (int i = 0; i < 4; i++) Load.Effects.PoolDecal(1f, Vector3.zero, Quaternion.identity, 1f);
+            Engine.Run(1.1f);
+            foreach (var pooled in Engine.Live<DecalProjector>().ToList()) Object.Destroy(pooled.gameObject);
+            Engine.Step(Frame);
+            Load.Effects.PoolDecal(1f, Vector3.zero, Quaternion.identity, 1f);
         }
 
         [Fact]

@@ -83,9 +83,9 @@ namespace Nordetor.Management
         public void PoolDecal(float scale, Vector3 pos, Quaternion rot, float time = 5)
         {
             var obj = GenericMonoBehaviourSingleton<GamePoolingManager>.Instance.SpawnObject<DecalPooledObject>(_decalObject, 0, pos, rot, time, PoolTpe.Decal);
-            // SpawnObject can return null when the pool is exhausted, and this line does not check
-            // for it.
-            obj.InitializeDecal(scale);
+            // SpawnObject can return null when the pool is exhausted; then no decal is placed.
+            if (obj != null)
+                obj.InitializeDecal(scale);
         }
 
 

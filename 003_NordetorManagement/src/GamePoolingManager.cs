@@ -115,11 +115,11 @@ namespace Nordetor.Management
 
             IPoolable selectedObject = null;    //iterate and find first not null
 
-            // Null entries can come from destroyed objects, so they are skipped here and left in
-            // the list.
+            // Destroyed objects read as null only through UnityEngine.Object, so they are skipped
+            // here and left in the list.
             foreach (IPoolable poolableObject in pool.InactiveObjects)  
             {
-                if (poolableObject != null)
+                if (poolableObject as UnityEngine.Object != null)
                 {
                     selectedObject = poolableObject;
                     break;
