@@ -42,6 +42,14 @@ namespace Nordetor.Tests
             Assert.Equal(0.5f, Value());
 
             Engine.Run(0.6f);
+            feedback.PlayFeedback(hit);
+            feedback.gameObject.SetActive(false);
+            feedback.gameObject.SetActive(true);
+            feedback.PlayFeedback(hit);
+            Engine.Run(0.5f);
+            Assert.Equal(0.5f, Value());
+
+            Engine.Run(0.6f);
             feedback.SetValueAnimationAdditive(hit, 0.5f);
             Near(0.8f, Value());
             feedback.SetValueFlat("_Hit", 3f);

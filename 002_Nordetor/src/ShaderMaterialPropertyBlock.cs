@@ -70,6 +70,13 @@ public class ShaderMaterialPropertyBlock : MonoBehaviour {
         }
     }
 
+    private void OnDisable()
+    {
+        // Disabling stops the key coroutines, so their entries go too and the next PlayFeedback
+        // starts a new one.
+        KeyAnimations.Clear();
+    }
+
     [System.Serializable]
     public class AnimationParams
     {
