@@ -22,11 +22,18 @@ namespace Nordetor.Tests
             Assert.InRange(velocity.magnitude, 2.5f, 3f);
             Near(diagonal, Main.Player.transform.forward, 0.05f);
             Near(diagonal, (Main.Player.transform.position - start).normalized);
+            Main.PlayerBody.linearVelocity = velocity + Vector3.down * 3f;
+            Engine.Step(Frame);
+            Near(-3f, Main.PlayerBody.linearVelocity.y);
+            Main.PlayerBody.linearVelocity = velocity;
 
             Main.Move.SetDeviceValue(Vector2.zero);
             Engine.Run(1f);
             Assert.True(Main.PlayerBody.linearVelocity.magnitude < velocity.magnitude * 0.2f);
             Near(diagonal, Main.Player.transform.forward, 0.05f);
+            Main.PlayerBody.linearVelocity = Vector3.down * 3f;
+            Engine.Step(Frame);
+            Near(-3f, Main.PlayerBody.linearVelocity.y);
 
             Main.PlayerManager.PlayerDeath();
             Engine.Step(Frame);

@@ -52,19 +52,19 @@ namespace Nordetor
             }
         }
         /// <summary>
-        /// Pushes the same speed, step height and foot offset to both sets every frame, so
-        /// inspector changes apply to idle legs too.
+        /// Pushes the same speed and step height, each times its multiplier, and foot offset to
+        /// both sets every frame, so inspector changes apply to idle legs too.
         /// </summary>
         void SetSpeedAndHeight() 
         {
             for (int x = 0; x < Set1.Length; x++)
             {
-                Set1[x].SetValues(_LegMoveSpeed, _LegStepHeight, FootOffsetMultiplier);
+                Set1[x].SetValues(_LegMoveSpeed * LegMoveMultiplier, _LegStepHeight * LegStepHeightMultiplier, FootOffsetMultiplier);
             }
             
             for (int x = 0; x < Set2.Length; x++)
             {
-                Set2[x].SetValues(_LegMoveSpeed, _LegStepHeight, FootOffsetMultiplier);
+                Set2[x].SetValues(_LegMoveSpeed * LegMoveMultiplier, _LegStepHeight * LegStepHeightMultiplier, FootOffsetMultiplier);
             }
         }
 

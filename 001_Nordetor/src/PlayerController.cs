@@ -52,8 +52,8 @@ namespace Nordetor
                 // 0.71).
                 targetDirection = Quaternion.Euler(0f, _forwardsAngle, 0f) * new Vector3(wsad.x, 0f, wsad.y);
                 // Velocity follows the smoothed direction, so speed ramps up at about rate 2 per
-                // second instead of snapping.
-                rb.linearVelocity = currentDirection * _maxPlayerSpeed;
+                // second instead of snapping; the vertical velocity is kept for gravity.
+                rb.linearVelocity = currentDirection * _maxPlayerSpeed + Vector3.up * rb.linearVelocity.y;
                 // targetRotation is left untouched without input, so the player keeps its last
                 // facing when idle.
                 targetRotation = Quaternion.LookRotation(targetDirection, Vector3.up);
@@ -61,7 +61,7 @@ namespace Nordetor
             else
             {
                 targetDirection = Vector3.zero;
-                rb.linearVelocity = Vector3.Lerp(rb.linearVelocity, Vector3.zero, Time.deltaTime*2f);
+                rb.linearVelocity = Vector3.Lerp(rb.linearVelocity, Vector3.up * rb.linearVelocity.y, Time.deltaTime*2f);
             }
 
 
@@ -82,7 +82,7 @@ namespace Nordetor
                 return ;
             }
             isPlayerDead = true;
-
+            GenericMonoBehaviourSingleton<PlayerManager>.Instance.PlayerDeathAction -= PlayerDeath;
 
             Destroy(gameObject);
         }
