@@ -250,7 +250,7 @@ namespace Nordetor.Example
         #endregion Main
 
         #region Helpers
-        /// <summary>One object of each helper component of 002_Nordetor.</summary>
+        /// <summary>One object of each helper component.</summary>
         public class Helpers
         {
             public MeshRenderer ColourRenderer, ArrayRenderer, LerpRenderer, FeedbackRenderer;
