@@ -16,9 +16,9 @@ public class SinWaveScale : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
         // Factor runs 0 to _amplitude; e.g. amplitude 0.5, sine at 0 gives 0.25.
-        float PI = 0.5f * (Mathf.Sin(_period * Time.time) + 1) * _amplitude;
+        float factor = 0.5f * (Mathf.Sin(_period * Time.time) + 1) * _amplitude;
         // Each axis grows by its own multiplier, so a zero multiplier holds that axis at the
         // starting scale.
-        transform.localScale = new Vector3(startingScale.x + (startingScale.x * _scaleMultiply.x * PI), startingScale.y + (startingScale.y * _scaleMultiply.y * PI), startingScale.z + (startingScale.z * _scaleMultiply.z * PI));
+        transform.localScale = new Vector3(startingScale.x + (startingScale.x * _scaleMultiply.x * factor), startingScale.y + (startingScale.y * _scaleMultiply.y * factor), startingScale.z + (startingScale.z * _scaleMultiply.z * factor));
     }
 }

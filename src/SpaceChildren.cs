@@ -15,7 +15,7 @@ public class SpaceChildren : MonoBehaviour {
 
         for(int i = 0; i < transform.childCount; i++)
 		{
-            float distance = Mathf.Lerp(firstDistance, lastDistance, (float)i / (float)(transform.childCount - 1));
+            float distance = Mathf.Lerp(firstDistance, lastDistance, (float)i / (transform.childCount - 1));
 
             transform.GetChild(i).transform.localPosition = new Vector3(distance, 0, 0);
         }

@@ -22,8 +22,7 @@ namespace Nordetor
 
             // Interaction is offered only while the player carries at least one resource; at zero
             // this reports false.
-            var canInteract = GenericMonoBehaviourSingleton<PlayerManager>.Instance.CurrentRescourceCount > 0;
-            return canInteract;
+            return GenericMonoBehaviourSingleton<PlayerManager>.Instance.CurrentRescourceCount > 0;
         }
     }
 

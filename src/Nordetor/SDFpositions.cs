@@ -71,7 +71,6 @@ namespace Nordetor
             {
                 if (objectArray[x] == null)
                 {
-                    x += 1;
                     return;
                 }
 

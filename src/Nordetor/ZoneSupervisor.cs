@@ -73,9 +73,9 @@ namespace Nordetor
 		
 		#region OnChanges
         // - is called by the action in the playermanager when player goes in or out of zone - so they can be damaged by it
-        public void SetSpeedOverride(float a) 
+        public void SetSpeedOverride(float speed) 
         {
-            speedOverride = a;
+            speedOverride = speed;
         }
 		#endregion
     }

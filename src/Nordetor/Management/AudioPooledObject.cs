@@ -71,7 +71,7 @@ namespace Nordetor.Management
 
             // A clip played at pitch 2 finishes in half its length. Example: a 3 s clip at pitch 2
             // returns after 1.5 s. A pitch of 0 makes this division infinite.
-            delay = StartCoroutine(WaitForDelay((source.clip.length / source.pitch)));
+            delay = StartCoroutine(WaitForDelay(source.clip.length / source.pitch));
 
             if (followTarget != null)
             {

@@ -57,10 +57,9 @@ namespace Nordetor.Management
 
             if (obj != null)
             {
-                Transform target = null;
                 // A null target keeps the effect where it was spawned instead of following
                 // anything.
-                obj.PlayVisualEffect(visualEffectParams.VisualEffectAsset, in target);
+                obj.PlayVisualEffect(visualEffectParams.VisualEffectAsset, null);
             }
         }
         /// <summary>
@@ -74,7 +73,7 @@ namespace Nordetor.Management
             if (obj != null)
             {
                 obj.PlayVisualEffect(visualEffectParams.VisualEffectAsset, in follow);
-            };
+            }
         }
         /// <summary>
         /// Decals always use priority 0 in the Decal pool; time is the lifetime in seconds before

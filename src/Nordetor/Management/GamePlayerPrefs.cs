@@ -23,8 +23,8 @@ namespace Nordetor.Management
         }
         private static void InitializeCurrentAntialiasingMode()
         {
-            // If no value has been stored yet, the mode falls back to 2 cast to AntialiasingMode.
-            CurrentAntialiasingMode = (AntialiasingMode)(PlayerPrefs.HasKey(ANTIAILIASINGMODEKEY) ? PlayerPrefs.GetInt(ANTIAILIASINGMODEKEY) : 2);
+            // With nothing stored yet, the mode falls back to SubpixelMorphologicalAntiAliasing.
+            CurrentAntialiasingMode = PlayerPrefs.HasKey(ANTIAILIASINGMODEKEY) ? (AntialiasingMode)PlayerPrefs.GetInt(ANTIAILIASINGMODEKEY) : AntialiasingMode.SubpixelMorphologicalAntiAliasing;
         }
         #endregion GFX Settings
 
@@ -78,15 +78,15 @@ namespace Nordetor.Management
         }
 
         public static bool CurrentChatToggle { get; private set; }
-        public static void SetCurrentChatToggle(bool a)
+        public static void SetCurrentChatToggle(bool toggle)
         {
-            CurrentChatToggle = a;
+            CurrentChatToggle = toggle;
             PlayerPrefs.SetInt(CHATTOGGLEKEY, CurrentChatToggle ? 1 : 0);
         }
         private static void InitializeCurrentChatToggle()
         {
             // Stored as 1 or 0; any other stored number, or no key at all, reads as off.
-            CurrentChatToggle = (PlayerPrefs.HasKey(CHATTOGGLEKEY) ? PlayerPrefs.GetInt(CHATTOGGLEKEY) == 1 ? 1 : 0 : 0) != 0;
+            CurrentChatToggle = PlayerPrefs.HasKey(CHATTOGGLEKEY) && PlayerPrefs.GetInt(CHATTOGGLEKEY) == 1;
         }
 
         private const string MICINPUTDEVICEKEY = "MicInputDevice";

@@ -52,8 +52,6 @@ namespace Nordetor.Management
             // subscribe again.
             SceneManager.activeSceneChanged += (x, y) => ActiveSceneChange();
 
-            var PoolTypeLength = Enum.GetNames(typeof(PoolTpe)).Length;
-
 
             #region ObjectCreation
 
