@@ -11,7 +11,7 @@ namespace Nordetor.Tests
     public class GameplayTests : World
     {
         [Fact]
-        public void J1_Walk_MoveInputTurnedByForwardsAngleDrivesVelocityAndFacing_ThenDecays_AndDeathDestroysThePlayer()
+        public void Walk_MoveInputTurnedByForwardsAngleDrivesVelocityAndFacing_ThenDecays_AndDeathDestroysThePlayer()
         {
             var start = Main.Player.transform.position;
             Main.Move.SetDeviceValue(new Vector2(0f, 1f));
@@ -41,7 +41,7 @@ namespace Nordetor.Tests
         }
 
         [Fact]
-        public void J2_DeathCamera_FollowsThePlayer_GlidesHoldsFadesAndReloadsMain()
+        public void DeathCamera_FollowsThePlayer_GlidesHoldsFadesAndReloadsMain()
         {
             Main.Player.transform.position = new Vector3(3f, 1f, 2f);
             Engine.Step(Frame);
@@ -65,7 +65,7 @@ namespace Nordetor.Tests
         }
 
         [Fact]
-        public void J3_PickUp_NodesSnapToGround_GiveTheirRescourceOnce_WoodIsPushedAwayAndRemoved()
+        public void PickUp_NodesSnapToGround_GiveTheirRescourceOnce_WoodIsPushedAwayAndRemoved()
         {
             Near(0f, Main.Wood.transform.position.y);
             Near(0f, Main.Metal.transform.position.y);
@@ -94,7 +94,7 @@ namespace Nordetor.Tests
         }
 
         [Fact]
-        public void J3_NodeFarAboveTheGround_KeepsItsPlace()
+        public void NodeFarAboveTheGround_KeepsItsPlace()
         {
             var node = Scenes.Object("High Metal", new Vector3(0f, 3f, 0f));
             node.AddComponent<MetalRescourceNodeComponent>();
@@ -104,7 +104,7 @@ namespace Nordetor.Tests
         }
 
         [Fact]
-        public void J4_Deposit_OfferedOnlyWhileCarrying_HandsTheLoadToTheGenerator()
+        public void Deposit_OfferedOnlyWhileCarrying_HandsTheLoadToTheGenerator()
         {
             Assert.False(Main.Deposit.GetCanActivate(out var type));
             Assert.Equal(InteractType.Default, type);
@@ -124,7 +124,7 @@ namespace Nordetor.Tests
         }
 
         [Fact]
-        public void J5_GeneratorFuel_DrainsAddsAndDrivesZoneSpeedAndSmoke()
+        public void GeneratorFuel_DrainsAddsAndDrivesZoneSpeedAndSmoke()
         {
             Near(3f, Fuel);
             Engine.Run(4f);
@@ -139,7 +139,7 @@ namespace Nordetor.Tests
         }
 
         [Fact]
-        public void J5_FuelAboveTheMaximum_HoldsTheZoneAndFullSmoke()
+        public void FuelAboveTheMaximum_HoldsTheZoneAndFullSmoke()
         {
             Deliver(RescourceType.Feul);
             Engine.Step(Frame);
@@ -149,7 +149,7 @@ namespace Nordetor.Tests
         }
 
         [Fact]
-        public void J6_GeneratorPylons_StackOnDelivery_HolderHandsTheNewestToThePlayer()
+        public void GeneratorPylons_StackOnDelivery_HolderHandsTheNewestToThePlayer()
         {
             Assert.False(Main.PylonHolder.GetCanActivate(out var type));
             Assert.Equal(InteractType.Pickup, type);
@@ -176,7 +176,7 @@ namespace Nordetor.Tests
         }
 
         [Fact]
-        public void J7_PlacedPylon_TrackedOnStart_ActivateReleasesItAndGivesThePlayerOne()
+        public void PlacedPylon_TrackedOnStart_ActivateReleasesItAndGivesThePlayerOne()
         {
             Assert.True(Main.Trackers[0].IsFollowActive);
             Near(Main.Pylon.transform.position, Main.Trackers[0].transform.position);
@@ -191,7 +191,7 @@ namespace Nordetor.Tests
         }
 
         [Fact]
-        public void J8_ShaderGlobals_PublishedEveryFrame()
+        public void ShaderGlobals_PublishedEveryFrame()
         {
             var maps = Engine.Get<System.Array>(Main.Sdf, "gradientMaps").Cast<object>().Select(g => Engine.Get<Texture2D>(g, "texture"));
             Assert.Contains(Main.Sdf.currentGradientMap, maps);
@@ -209,7 +209,7 @@ namespace Nordetor.Tests
         }
 
         [Fact]
-        public void J8_Trackers_TakenAndFreed_AnEleventhLogsAnError()
+        public void Trackers_TakenAndFreed_AnEleventhLogsAnError()
         {
             int errors = 0;
             Application.logMessageReceived += (message, trace, type) => errors += type == LogType.Error ? 1 : 0;
@@ -229,7 +229,7 @@ namespace Nordetor.Tests
         }
 
         [Fact]
-        public void F2_ReleasingOnePylon_LeavesTheOtherFollowersInPlace()
+        public void ReleasingOnePylon_LeavesTheOtherFollowersInPlace()
         {
             var other = Scenes.Object("Other", new Vector3(4f, 0f, 4f)).transform;
             Main.Sdf.AddNewSDFTracker(other);
@@ -239,7 +239,7 @@ namespace Nordetor.Tests
         }
 
         [Fact]
-        public void J9_ShrinkingZone_FollowsItsCurveAtTheSpeedOverride_KillsThePlayerOnce()
+        public void ShrinkingZone_FollowsItsCurveAtTheSpeedOverride_KillsThePlayerOnce()
         {
             int deaths = 0;
             Main.PlayerManager.PlayerDeathAction += () => deaths++;
@@ -258,7 +258,7 @@ namespace Nordetor.Tests
         }
 
         [Fact]
-        public void J10_Legs_StepToTheGround_PlayLandings_AndSwapSetsOnlyWhenTheActiveSetHasStepped()
+        public void Legs_StepToTheGround_PlayLandings_AndSwapSetsOnlyWhenTheActiveSetHasStepped()
         {
             Assert.Same(Main.Set1, Engine.Get<LegController[]>(Main.LegSupervisor, "CurrentActiveSet"));
             var legs = Main.Set1.Concat(Main.Set2).ToArray();
@@ -285,7 +285,7 @@ namespace Nordetor.Tests
         }
 
         [Fact]
-        public void J11_SplashScreen_AnimatesAlphaAndScale_ThenLoadsItsScene()
+        public void SplashScreen_AnimatesAlphaAndScale_ThenLoadsItsScene()
         {
             Engine.Reset();
             var splash = Scenes.BuildSplash();

@@ -7,7 +7,7 @@ namespace Nordetor.Tests
     public class HelperTests : World
     {
         [Fact]
-        public void J12_ShaderColours_WrittenIntoEachRenderersPropertyBlock()
+        public void ShaderColours_WrittenIntoEachRenderersPropertyBlock()
         {
             var h = Main.Helpers;
             Assert.Equal(new Color(0.25f, 0.25f, 0.25f), Block(h.LerpRenderer).GetColor("_BaseColor"));
@@ -18,7 +18,7 @@ namespace Nordetor.Tests
         }
 
         [Fact]
-        public void J13_Feedback_PlaysRemappedCurves_OverlapsSummedAndClampedToTheKeysLimits()
+        public void Feedback_PlaysRemappedCurves_OverlapsSummedAndClampedToTheKeysLimits()
         {
             var feedback = Main.Helpers.Feedback;
             var hit = new ShaderMaterialPropertyBlock.AnimationParams { Key = "_Hit", Index = 0 };
@@ -59,7 +59,7 @@ namespace Nordetor.Tests
         }
 
         [Fact]
-        public void J14_TransformHelpers_ScaleSpaceHoldParentAndBar()
+        public void TransformHelpers_ScaleSpaceHoldParentAndBar()
         {
             var h = Main.Helpers;
             Engine.Run(0.3f);
@@ -78,14 +78,14 @@ namespace Nordetor.Tests
         }
 
         [Fact]
-        public void F1_SpaceChildren_StandOneIntervalApart_CentredOnTheParent()
+        public void SpaceChildren_StandOneIntervalApart_CentredOnTheParent()
         {
             var spacer = Main.Helpers.Spacer.transform;
             for (int i = 0; i < spacer.childCount; i++) Near(-0.75f + 0.5f * i, spacer.GetChild(i).localPosition.x, 0.0001f);
         }
 
         [Fact]
-        public void J15_VisibilityAndLifetime_FlickerToggleEditorOnlyAndProjectile()
+        public void VisibilityAndLifetime_FlickerToggleEditorOnlyAndProjectile()
         {
             var h = Main.Helpers;
             int Shown() => Array.FindIndex(h.FlickerObjects, o => o.activeSelf);
@@ -101,7 +101,7 @@ namespace Nordetor.Tests
         }
 
         [Fact]
-        public void J15_ToggleAndProjectile_WaitTheirDelays()
+        public void ToggleAndProjectile_WaitTheirDelays()
         {
             var h = Main.Helpers;
             Engine.Step(Frame);

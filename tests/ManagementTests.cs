@@ -32,7 +32,7 @@ namespace Nordetor.Tests
         private AudioPooledObject Spawn(int priority) => pool.SpawnObject<AudioPooledObject>(prefab, priority, Vector3.zero, Quaternion.identity, 60f, PoolTpe.SFX);
 
         [Fact]
-        public void J16_Pooling_ReturnedObjectsAreReused_AndASceneChangeReturnsEveryActiveOne()
+        public void Pooling_ReturnedObjectsAreReused_AndASceneChangeReturnsEveryActiveOne()
         {
             SmallPool();
             var a = Spawn(0);
@@ -55,7 +55,7 @@ namespace Nordetor.Tests
         }
 
         [Fact]
-        public void J16_Pooling_AFullPriorityTakesBackItsOldest()
+        public void Pooling_AFullPriorityTakesBackItsOldest()
         {
             SmallPool();
             var a = Spawn(1);
@@ -66,7 +66,7 @@ namespace Nordetor.Tests
         }
 
         [Fact]
-        public void J16_Pooling_AtTheCapTakesTheOldestOfTheLowestPriority_OrNullAboveIt()
+        public void Pooling_AtTheCapTakesTheOldestOfTheLowestPriority_OrNullAboveIt()
         {
             SmallPool();
             var low1 = Spawn(1);
@@ -79,7 +79,7 @@ namespace Nordetor.Tests
         }
 
         [Fact]
-        public void J16_Pooling_AMissingPoolLogsAnErrorAndGivesNull()
+        public void Pooling_AMissingPoolLogsAnErrorAndGivesNull()
         {
             SmallPool();
             int errors = 0;
@@ -90,7 +90,7 @@ namespace Nordetor.Tests
         #endregion Pooling
 
         [Fact]
-        public void J17_Effects_PlayFollowAndReturnAfterFiveSeconds()
+        public void Effects_PlayFollowAndReturnAfterFiveSeconds()
         {
             Load.Effects.PlayEffect(Scenes.Effect("Dust"), new Vector3(1f, 2f, 3f), Quaternion.identity);
             var dust = Effects.Single(v => v.visualEffectAsset.name == "Dust");
@@ -113,7 +113,7 @@ namespace Nordetor.Tests
         }
 
         [Fact]
-        public void J17_Decals_ScaledFromThePrefabSize_FadeOverTheLastFifth_ThenReturn()
+        public void Decals_ScaledFromThePrefabSize_FadeOverTheLastFifth_ThenReturn()
         {
             Load.Effects.PoolDecal(2f, Vector3.zero, Quaternion.identity, 1f);
             var decal = Engine.Live<DecalProjector>().Single(d => d.gameObject.activeSelf);
@@ -138,7 +138,7 @@ namespace Nordetor.Tests
         }
 
         [Fact]
-        public void J18_HitReactions_PickedByTheCollidersMaterial_FirstEntryForUnknownOnes()
+        public void HitReactions_PickedByTheCollidersMaterial_FirstEntryForUnknownOnes()
         {
             Physics.Raycast(new Vector3(20f, 5f, 20f), Vector3.down, out var hit, 10f, 1 << Scenes.PropLayer);
             Main.Ice.sharedMaterial = Scenes.MetalMaterial;
@@ -159,7 +159,7 @@ namespace Nordetor.Tests
         }
 
         [Fact]
-        public void J19_PropertyCurvesAndHaptics()
+        public void PropertyCurvesAndHaptics()
         {
             var renderer = Main.Helpers.ColourRenderer;
             var value = new PropertyValue { exampleValue = "_Glow", curve = AnimationCurve.Linear(0f, 0f, 1f, 1f), meshRenderer = renderer };
@@ -187,7 +187,7 @@ namespace Nordetor.Tests
         }
 
         [Fact]
-        public void J20_Audio_SetsClipPitchAndStoredVolumes_ReturnsWhenTheClipEndsAtItsPitch()
+        public void Audio_SetsClipPitchAndStoredVolumes_ReturnsWhenTheClipEndsAtItsPitch()
         {
             GamePlayerPrefs.SetCurrentMasterVolume(0.8f);
             GamePlayerPrefs.SetCurrentSFXVolume(0.5f);
@@ -206,7 +206,7 @@ namespace Nordetor.Tests
         }
 
         [Fact]
-        public void J20_Audio_FollowingSoundReturnsWhenItsTargetIsDestroyed()
+        public void Audio_FollowingSoundReturnsWhenItsTargetIsDestroyed()
         {
             var target = Scenes.Object("Target", new Vector3(2f, 0f, 0f));
             target.SetActive(true);
@@ -219,7 +219,7 @@ namespace Nordetor.Tests
         }
 
         [Fact]
-        public void J21_Settings_StoredThroughPlayerPrefs_ReadBackOnLoad_DefaultsWhereNothingIsStored()
+        public void Settings_StoredThroughPlayerPrefs_ReadBackOnLoad_DefaultsWhereNothingIsStored()
         {
             Assert.Equal((1f, 1f, 1f, false, "", AntialiasingMode.SubpixelMorphologicalAntiAliasing),
                 (GamePlayerPrefs.CurrentMasterVolume, GamePlayerPrefs.CurrentSFXVolume, GamePlayerPrefs.CurrentVoiceVolume, GamePlayerPrefs.CurrentChatToggle, GamePlayerPrefs.CurrentMicInputDevice, GamePlayerPrefs.CurrentAntialiasingMode));
@@ -244,7 +244,7 @@ namespace Nordetor.Tests
         }
 
         [Fact]
-        public void J22_SaveSlots_SaveLoadRemove_AMissingSlotLeavesTheDataAlone()
+        public void SaveSlots_SaveLoadRemove_AMissingSlotLeavesTheDataAlone()
         {
             var data = new GameSaveData();
             SaveSystem.SaveGameData(data, 7);
@@ -260,7 +260,7 @@ namespace Nordetor.Tests
         }
 
         [Fact]
-        public void J23_SceneFlow_MainLoadsOnStart_TheVolumeStartsBlackFadesInAndFadesOut()
+        public void SceneFlow_MainLoadsOnStart_TheVolumeStartsBlackFadesInAndFadesOut()
         {
             Engine.Reset();
             var load = Scenes.BuildLoad();
